@@ -157,7 +157,7 @@ namespace Meltazo
 
 			stSpeakerWhiteNoiseTestControls Controls = new stSpeakerWhiteNoiseTestControls();
 			Controls.bControl = MeltazoLegacy.CTSPEAKERTEST_Stop;
-			MeltazoLegacy.CSCTSpeakerWhiteNoiseTest(SpeakerEndpointID ?? "", ref Controls);
+			MeltazoLegacy.CSCTSpeakerWhiteNoiseTest(SpeakerEndpointID, ref Controls);
 			EndSpeakersTest();
 		}
 
@@ -170,7 +170,7 @@ namespace Meltazo
 				Controls.bControl = MeltazoLegacy.CTSPEAKERTEST_Start;
 				Controls.dwChannelMask = TestSpeakers[nTestIndex];
 				Controls.usDurationInSeconds = TestSecondsPerSpeaker;
-				if (MeltazoLegacy.CSCTSpeakerWhiteNoiseTest(SpeakerEndpointID ?? "", ref Controls) == MeltazoLegacy.CTAUDENDPOINTRESULT.CTAUDENDPOINTRESULT_Success)
+				if (MeltazoLegacy.CSCTSpeakerWhiteNoiseTest(SpeakerEndpointID, ref Controls) == MeltazoLegacy.CTAUDENDPOINTRESULT.CTAUDENDPOINTRESULT_Success)
 				{
 					UpdateSpeakers();
 					return true;
@@ -192,7 +192,7 @@ namespace Meltazo
 		{
 			stSpeakerWhiteNoiseTestControls Controls = new stSpeakerWhiteNoiseTestControls();
 			Controls.bControl = MeltazoLegacy.CTSPEAKERTEST_Query;
-			if (MeltazoLegacy.CSCTSpeakerWhiteNoiseTest(SpeakerEndpointID ?? "", ref Controls) != MeltazoLegacy.CTAUDENDPOINTRESULT.CTAUDENDPOINTRESULT_Success
+			if (MeltazoLegacy.CSCTSpeakerWhiteNoiseTest(SpeakerEndpointID, ref Controls) != MeltazoLegacy.CTAUDENDPOINTRESULT.CTAUDENDPOINTRESULT_Success
 				|| Controls.dwChannelMask == 0)
 			{
 				if (!TestNextSpeaker())

@@ -47,10 +47,11 @@ namespace Meltazo
 
 		void OnMeltazoControlValueChanged(MeltazoControlID AID)
 		{
+			MeltazoGroupID GroupID = MeltazoControl.GetGroupID(AID);
 			this.Dispatcher.BeginInvoke(new Action(() =>
 			{
 				foreach (MeltazoPage Page in Pages)
-					Page.UpdateFeature(MeltazoControl.GetGroupID(AID), AID, true);
+					Page.UpdateFeature(GroupID, AID, true);
 			}));
 		}
 

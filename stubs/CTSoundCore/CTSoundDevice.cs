@@ -329,7 +329,7 @@ namespace CTSoundCore
 
         void ApplyUsageProfile()
         {
-            double[] Values = (double[])UsageProfiles[(int)ActiveUsageProfile].Values.Clone();
+            double[] Values = UsageProfiles[(int)ActiveUsageProfile].Values;
             for (int i = 0; i < ProfileParams.Length; i++)
                 SetParamValue(ProfileParams[i].Key, ProfileParams[i].Value, Values[i]);
         }
