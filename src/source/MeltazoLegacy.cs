@@ -98,12 +98,6 @@ namespace Meltazo
         [DllImport(CTAudEndpointDll, EntryPoint = "CTGetDefaultPlaybackEndpointID", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
         public static extern CTAUDENDPOINTRESULT CSCTGetDefaultPlaybackEndpointID([Out] char[] szEndpointID, uint cchEndpointID);
 
-        /// <summary>
-        /// Makes an endpoint the OS default ("" : another sound device), as the user does in Windows
-        /// </summary>
-        [DllImport(CTAudEndpointDll, EntryPoint = "CTSetDefaultPlaybackEndpointID", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
-        public static extern CTAUDENDPOINTRESULT CSCTSetDefaultPlaybackEndpointID(string AEndpointID);
-
         [DllImport(CTAudEndpointDll, EntryPoint = "CTRegisterDefaultPlaybackEndpointChangeCallback", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
         public static extern CTAUDENDPOINTRESULT CSCTRegisterDefaultPlaybackEndpointChangeCallback(PFNCTDEFAULTPLAYBACKENDPOINTCHANGEPROC AProc, IntPtr lparamUserData, ref IntPtr phCallback);
 

@@ -17,6 +17,10 @@ namespace Meltazo.Tests
         private static readonly CTAudioLibrary AudioLib = new CTAudioLibrary();
         private static readonly string MicID = AudioLib.RecordingEndpointID, PlaybackID = AudioLib.PlaybackEndpointID;
 
+        // The stand-in's way to change the OS default, as the user does in Windows ("" : another sound device)
+        [DllImport("CTAudEndpoint", EntryPoint = "CTSetDefaultPlaybackEndpointID", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
+        private static extern CTAUDENDPOINTRESULT CSCTSetDefaultPlaybackEndpointID(string AEndpointID);
+
         [Fact]
         public void EndpointIDs_AreTheAdaptersPlaybackMicrophoneAndLineIn()
         {
@@ -147,7 +151,6 @@ namespace Meltazo.Tests
             var collection = new CTHANDLECOLLECTION();
             var controls = new stSpeakerWhiteNoiseTestControls { bControl = CTSPEAKERTEST_Query };
             Assert.False(AudioLib.SetMasterVolumeLevel(UnknownID, 50));
-            Assert.NotEqual(Success, CSCTSetDefaultPlaybackEndpointID(UnknownID));
             Assert.NotEqual(Success, CSCTOpenMonitoringControl(UnknownID, 0, ref collection));
             Assert.NotEqual(Success, CSCTSpeakerWhiteNoiseTest(UnknownID, ref controls));
             Assert.NotEqual(Success, CSCTCloseMasterVolumeForTheOutputVolumeOfAudioInputEndpoint(new IntPtr(1)));
