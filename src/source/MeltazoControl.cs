@@ -282,7 +282,10 @@ namespace Meltazo
                     Preset.index = i;
                     Preset.presetInfo.presetId = i;
                     Preset.presetInfo.presetName = new byte[64];
-                    System.Text.Encoding.UTF8.GetBytes(PresetNames[i], 0, Math.Min(PresetNames[i].Length, 63), Preset.presetInfo.presetName, 0);
+                    int nCharsUsed, nBytesUsed;
+                    bool bCompleted;
+                    // As many whole characters as fit in 63 bytes, the last byte stays the terminating null
+                    System.Text.Encoding.UTF8.GetEncoder().Convert(PresetNames[i].ToCharArray(), 0, PresetNames[i].Length, Preset.presetInfo.presetName, 0, 63, true, out nCharsUsed, out nBytesUsed, out bCompleted);
                     AList.Add(Preset);
                 }
             }

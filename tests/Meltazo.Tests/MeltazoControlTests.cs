@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using System.Text;
 using CTSoundCore;
 using Meltazo;
@@ -180,6 +181,15 @@ public class MeltazoControlTests
         Assert.Equal(Presets.Count - 1, Presets[Presets.Count - 1].index);
         Assert.Equal("Chipmunk", Encoding.UTF8.GetString(Presets[1].presetInfo.presetName).TrimEnd('\0'));
         Assert.False(MalCtrl.GetPresetList(MeltazoControlID.MicReverbSavePreset, new List<stEnumPresetData>()));
+
+        // A name whose UTF-8 form is longer than the 64-byte field is cut at a whole character
+        CTSoundDevice LongNameDevice = new CTSoundDevice();
+        Dictionary<_etFeature, string[]> DevicePresets = (Dictionary<_etFeature, string[]>)typeof(CTSoundDevice)
+            .GetField("Presets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LongNameDevice);
+        DevicePresets[_etFeature.CTFEATURE_Reverb] = new string[] { new string('é', 40) };
+        Presets.Clear();
+        Assert.True(new MeltazoControl(LongNameDevice).GetPresetList(MeltazoControlID.MicReverbEnumPreset, Presets));
+        Assert.Equal(new string('é', 31), Encoding.UTF8.GetString(Presets[0].presetInfo.presetName).TrimEnd('\0'));
 
         uint nActive, nOther;
         Assert.True(MalCtrl.SetActivePreset(MeltazoControlID.Mic2VoiceFXActivePreset, 1));

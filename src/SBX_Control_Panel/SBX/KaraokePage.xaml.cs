@@ -123,6 +123,7 @@ namespace Meltazo
                 case MeltazoControlID.MicrophoneConfigEnumSource:
                 case MeltazoControlID.MicrophoneConfigEnumType:
                     InitializeMicrophoneConfig();
+                    UpdateMicrophoneConfig();
                     break;
 
                 case MeltazoControlID.MicrophoneConfigMic1Type:
@@ -1017,6 +1018,7 @@ namespace Meltazo
             }
 
             // Also Initialize OS Audio Monitoring
+            UnregisterOSMicMonitoringVoulmeChangeCallback();
             uint dwFlags = 0x0;
             MeltazoLegacy.CTHANDLECOLLECTION pCollection = new MeltazoLegacy.CTHANDLECOLLECTION();
             if (MeltazoLegacy.CSCTOpenMonitoringControl(AudioLibrary.PlaybackEndpointID, dwFlags, ref pCollection) == MeltazoLegacy.CTAUDENDPOINTRESULT.CTAUDENDPOINTRESULT_Success)
