@@ -30,7 +30,7 @@ namespace Meltazo
         //Indicates if this is the first launch
         private bool bFirstLaunch = true;
         //Used to for notify missed update recording devices
-        private bool RecordingDevicesMotify = false;
+        private bool RecordingDevicesNotify = false;
         //The current enpoint IDs (for the vocal mic and instrument mic)
         private string CurrentRecordingEndptID = "{0.0.0.00000000}.{00000000-0000-0000-0000-000000000000}";
         private string CurrentInstrumentMicEndptID = "{0.0.0.00000000}.{00000000-0000-0000-0000-000000000000}";
@@ -203,12 +203,12 @@ namespace Meltazo
                     if (AUpdateNow == false)
                     {
                         //Update Recording Device and controls status later
-                        RecordingDevicesMotify = true;
+                        RecordingDevicesNotify = true;
                     }
                     else
                     {
                         UpdateRecordingDevices();
-                        RecordingDevicesMotify = false;
+                        RecordingDevicesNotify = false;
                     }
                     break;
             }
@@ -233,7 +233,7 @@ namespace Meltazo
             else
             {
                 //Update the recording device's status when it's first loaded and changed
-                    if (RecordingDevicesMotify) UpdateFeature(MeltazoGroupID.MicrophoneLineIn, MeltazoControlID.MicVIPSourceSelect, true);
+                    if (RecordingDevicesNotify) UpdateFeature(MeltazoGroupID.MicrophoneLineIn, MeltazoControlID.MicVIPSourceSelect, true);
             }
         }
 
@@ -246,7 +246,7 @@ namespace Meltazo
             UnregisterMicMasterVolumeCallback();
             UnregisterInstruMicMasterVolumeCallback();
             UnregisterMicBoostCallback();
-            UnregisterOSMicMonitoringVoulmeChangeCallback();
+            UnregisterOSMicMonitoringVolumeChangeCallback();
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace Meltazo
         /// Reset OS Mic monitoring resource (unload the page)
         /// Also destroy the controls' callbacks
         /// </summary>
-        private void UnregisterOSMicMonitoringVoulmeChangeCallback()
+        private void UnregisterOSMicMonitoringVolumeChangeCallback()
         {
             if (OSMic1MonitoringCallbackHandle != IntPtr.Zero)
             {
@@ -1018,7 +1018,7 @@ namespace Meltazo
             }
 
             // Also Initialize OS Audio Monitoring
-            UnregisterOSMicMonitoringVoulmeChangeCallback();
+            UnregisterOSMicMonitoringVolumeChangeCallback();
             uint dwFlags = 0x0;
             MeltazoLegacy.CTHANDLECOLLECTION pCollection = new MeltazoLegacy.CTHANDLECOLLECTION();
             if (MeltazoLegacy.CSCTOpenMonitoringControl(AudioLibrary.PlaybackEndpointID, dwFlags, ref pCollection) == MeltazoLegacy.CTAUDENDPOINTRESULT.CTAUDENDPOINTRESULT_Success)

@@ -77,7 +77,7 @@ namespace Meltazo
 			RetaskDlg.Owner = this;
 
 			uint nInputID;
-			if (RetaskDlg.ShowGetRestaskID(MalCtrl, out nInputID))
+			if (RetaskDlg.ShowGetRetaskID(MalCtrl, out nInputID))
 				MalCtrl.SetParamInt(MeltazoControlID.MixerMultiplexInput, nInputID);
 		}
 

@@ -15,9 +15,9 @@ namespace Meltazo
 			this.InitializeComponent();
 		}
 
-		public bool ShowGetRestaskID(MeltazoControl MalCtrl, out uint AIuputID)
+		public bool ShowGetRetaskID(MeltazoControl MalCtrl, out uint AInputID)
 		{
-			AIuputID = 0;
+			AInputID = 0;
 
 			if (MalCtrl != null)
 			{
@@ -29,13 +29,13 @@ namespace Meltazo
 					{
 						if ((spnlRetaskCtrl.Children[i] as RadioButton).IsChecked == true)
 						{
-							AIuputID = (uint)(spnlRetaskCtrl.Children[i] as RadioButton).Tag;
+							AInputID = (uint)(spnlRetaskCtrl.Children[i] as RadioButton).Tag;
 
 							break;
 						}
 					}
 
-					return (AInitialInputID != AIuputID);  // Check to see if new selection is different
+					return (AInitialInputID != AInputID);  // Check to see if new selection is different
 
 				}
 				else

@@ -426,7 +426,7 @@ public partial class SpeakerHeadphonePage : MeltazoPage
         cboxSpkOutputTarget.Items.Clear();
 
         System.Collections.Generic.List<stEnumSpeakersOutputTarget> SpkOutputTargetList = new System.Collections.Generic.List<stEnumSpeakersOutputTarget>();
-        if (MalCtrl.GetSpkOutputTargerList(MeltazoControlID.SpkEnumSpeakersOutputTarget, SpkOutputTargetList))
+        if (MalCtrl.GetSpkOutputTargetList(MeltazoControlID.SpkEnumSpeakersOutputTarget, SpkOutputTargetList))
         {
             for (int i = 0; i < SpkOutputTargetList.Count; i++)
             {
@@ -484,7 +484,7 @@ public partial class SpeakerHeadphonePage : MeltazoPage
         }
     }
 
-    void cboxcboxSpkOutputTarget_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+    void cboxSpkOutputTarget_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
     {
         if (bUpdateUI) return;
 
@@ -923,7 +923,7 @@ public partial class SpeakerHeadphonePage : MeltazoPage
             {
                 for (int i = 0; i < SpeakerEQPresetList.Count; i++)
                 {
-                    AddSpeakerEQComboxItem(SpeakerEQPresetList[i]);
+                    AddSpeakerEQComboBoxItem(SpeakerEQPresetList[i]);
                 }
             }
             else if (MeltazoUtil.IsInternalTest())
@@ -936,7 +936,7 @@ public partial class SpeakerHeadphonePage : MeltazoPage
         }
     }
 
-    void AddSpeakerEQComboxItem(CTSoundCore._stEnumSpeakerEnhancementPresetV2 AEnumSpkEQPresetV2)
+    void AddSpeakerEQComboBoxItem(CTSoundCore._stEnumSpeakerEnhancementPresetV2 AEnumSpkEQPresetV2)
     {
         string itemText = MeltazoUtil.GetSpeakerEQPresetName(AEnumSpkEQPresetV2.presetId);
         if (itemText == "")

@@ -221,7 +221,7 @@ namespace Meltazo
             return AList.Count > 0;
         }
 
-        public bool GetSpkOutputTargerList(MeltazoControlID AID, List<stEnumSpeakersOutputTarget> AList)
+        public bool GetSpkOutputTargetList(MeltazoControlID AID, List<stEnumSpeakersOutputTarget> AList)
         {
             if (HasMeltazoControlID(AID))
             {

@@ -135,7 +135,7 @@ public class MeltazoControlTests
         Assert.Contains(nCurrent, Masks);
 
         List<stEnumSpeakersOutputTarget> Targets = new List<stEnumSpeakersOutputTarget>();
-        Assert.True(MalCtrl.GetSpkOutputTargerList(MeltazoControlID.SpkEnumSpeakersOutputTarget, Targets));
+        Assert.True(MalCtrl.GetSpkOutputTargetList(MeltazoControlID.SpkEnumSpeakersOutputTarget, Targets));
         Assert.Equal(new uint[] { 1, 2, 3 }, Targets.ConvertAll(Target => Target.speakerOutputTarget));
 
         List<_stMicrophoneConfigSourceInfo> Sources = new List<_stMicrophoneConfigSourceInfo>();
