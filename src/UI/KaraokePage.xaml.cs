@@ -364,8 +364,7 @@ namespace Meltazo
         /// </summary>
         private MeltazoLegacy.CTAUDENDPOINTRESULT OnMicMasterVolumeCallback(IntPtr CTRegisterVolumeProcData, int lparamUserData)
         {
-            MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA pCTRegisterVolumeProcData = new MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA();
-            pCTRegisterVolumeProcData = (MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA)Marshal.PtrToStructure(CTRegisterVolumeProcData, typeof(MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA));
+            MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA pCTRegisterVolumeProcData = (MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA)Marshal.PtrToStructure(CTRegisterVolumeProcData, typeof(MeltazoLegacy.CTREGISTERVOLUMEPROC_DATA));
             if (pCTRegisterVolumeProcData.lpcwszAudEndpointID == CurrentRecordingEndptID ||
                 pCTRegisterVolumeProcData.lpcwszAudEndpointID == CurrentInstrumentMicEndptID)
             {
@@ -403,8 +402,7 @@ namespace Meltazo
         /// </summary>
         private MeltazoLegacy.CTAUDENDPOINTRESULT OnMicControlChangeCallback(IntPtr pCTRegisterControlChangeProcData, IntPtr lparamUserData)
         {
-            MeltazoLegacy.CTREGISTERCONTROLCHANGEPROC_DATA ControlChangeProcData = new MeltazoLegacy.CTREGISTERCONTROLCHANGEPROC_DATA();
-            ControlChangeProcData = (MeltazoLegacy.CTREGISTERCONTROLCHANGEPROC_DATA)Marshal.PtrToStructure(pCTRegisterControlChangeProcData, typeof(MeltazoLegacy.CTREGISTERCONTROLCHANGEPROC_DATA));
+            MeltazoLegacy.CTREGISTERCONTROLCHANGEPROC_DATA ControlChangeProcData = (MeltazoLegacy.CTREGISTERCONTROLCHANGEPROC_DATA)Marshal.PtrToStructure(pCTRegisterControlChangeProcData, typeof(MeltazoLegacy.CTREGISTERCONTROLCHANGEPROC_DATA));
             if (ControlChangeProcData.lpcwszAudEndpointID == CurrentRecordingEndptID)
             {
                 if (ControlChangeProcData.subtypePart == MeltazoLegacy.CTPARTSUBTYPE.CTPARTSUBTYPE_VolumeOfAudioEndpoint)
@@ -433,8 +431,7 @@ namespace Meltazo
         {
             if (!bOSMicMonitoring) return MeltazoLegacy.CTAUDENDPOINTRESULT.CTAUDENDPOINTRESULT_Success;
 
-            MeltazoLegacy.CTREGISTERCONTROLCHANGEPROC_DATA ControlChangeProcData = new MeltazoLegacy.CTREGISTERCONTROLCHANGEPROC_DATA();
-            ControlChangeProcData = (MeltazoLegacy.CTREGISTERCONTROLCHANGEPROC_DATA)Marshal.PtrToStructure(pCTRegisterControlChangeProcData, typeof(MeltazoLegacy.CTREGISTERCONTROLCHANGEPROC_DATA));
+            MeltazoLegacy.CTREGISTERCONTROLCHANGEPROC_DATA ControlChangeProcData = (MeltazoLegacy.CTREGISTERCONTROLCHANGEPROC_DATA)Marshal.PtrToStructure(pCTRegisterControlChangeProcData, typeof(MeltazoLegacy.CTREGISTERCONTROLCHANGEPROC_DATA));
             if (ControlChangeProcData.subtypePart == MeltazoLegacy.CTPARTSUBTYPE.CTPARTSUBTYPE_MonitoringVolume)
             {
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (MonitoringControlChangeCallbackFunction)this.HandleMonitoringControlChangeCallback,

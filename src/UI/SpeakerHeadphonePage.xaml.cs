@@ -294,7 +294,7 @@ public partial class SpeakerHeadphonePage : MeltazoPage
             if (MalCtrl.GetParamInt(MeltazoControlID.SpkDirectMode, out iCtrlState))
             {
                 ckboxDirectMode.IsEnabled = true;
-                ckboxDirectMode.IsChecked = (iCtrlState == 1) ? true : false;
+                ckboxDirectMode.IsChecked = (iCtrlState == 1);
             }
             else
             {
@@ -316,7 +316,7 @@ public partial class SpeakerHeadphonePage : MeltazoPage
             if (MalCtrl.GetParamInt(MeltazoControlID.SpkStereoDirectMode, out iCtrlState))
             {
                 ckboxStereoDirectMode.IsEnabled = true;
-                ckboxStereoDirectMode.IsChecked = (iCtrlState == 1) ? true : false;
+                ckboxStereoDirectMode.IsChecked = (iCtrlState == 1);
             }
             else
             {
@@ -338,7 +338,7 @@ public partial class SpeakerHeadphonePage : MeltazoPage
             if (MalCtrl.GetParamInt(MeltazoControlID.SpkSPDIFInPassThrough, out iCtrlState))
             {
                 ckboxSPDIFInPassThrough.IsEnabled = true;
-                ckboxSPDIFInPassThrough.IsChecked = (iCtrlState == 1) ? true : false;
+                ckboxSPDIFInPassThrough.IsChecked = (iCtrlState == 1);
             }
             else
             {
@@ -382,7 +382,7 @@ public partial class SpeakerHeadphonePage : MeltazoPage
             if (MalCtrl.GetParamInt(MeltazoControlID.SpkHighPowerAmplifier, out iCtrlState))
             {
                 ckboxHighPowerAmp.IsEnabled = true;
-                ckboxHighPowerAmp.IsChecked = (iCtrlState == 1) ? true : false;
+                ckboxHighPowerAmp.IsChecked = (iCtrlState == 1);
             }
             else
             {
@@ -405,7 +405,7 @@ public partial class SpeakerHeadphonePage : MeltazoPage
             if (MalCtrl.GetParamInt(MeltazoControlID.SpkHRTFMode, out iCtrlState))
             {
                 ckboxHRTF.IsEnabled = true;
-                ckboxHRTF.IsChecked = (iCtrlState == 1) ? true : false;
+                ckboxHRTF.IsChecked = (iCtrlState == 1);
             }
             else
             {
@@ -452,8 +452,6 @@ public partial class SpeakerHeadphonePage : MeltazoPage
 
     static string GetSpeakerOutputTargetStr(uint ASpkOutputTarget)
     {
-        string Result = "";
-
         if (ASpkOutputTarget == 3)
             return MeltazoUtil.GetResourceString("resStrSpkOutputTargetLineAndAmpOut");
         else if (ASpkOutputTarget == 1)
@@ -461,7 +459,7 @@ public partial class SpeakerHeadphonePage : MeltazoPage
         else if (ASpkOutputTarget == 2)
             return MeltazoUtil.GetResourceString("resStrSpkOutputTargetAmpOut");
 
-        return Result;
+        return "";
     }
 
     void UpdateSpeakersOutputTarget()
@@ -737,9 +735,9 @@ public partial class SpeakerHeadphonePage : MeltazoPage
     // Added to Enable or Disable the dropArrowDown icon of the combo
     void EnableComboBoxDropDown(System.Windows.Controls.ComboBox AComboBox, bool AEnable)
     {
-        object temp = cboxSpkConfig.Template.FindName("DropDownButton", cboxSpkConfig);
-        if (temp != null && temp is System.Windows.Controls.Primitives.ToggleButton)
-            (temp as System.Windows.Controls.Primitives.ToggleButton).Visibility = (AEnable == true) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+        object temp = AComboBox.Template.FindName("DropDownButton", AComboBox);
+        if (temp is System.Windows.Controls.Primitives.ToggleButton)
+            (temp as System.Windows.Controls.Primitives.ToggleButton).Visibility = AEnable ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
     }
 
     void UpdateSpkConfigList()
@@ -1108,7 +1106,7 @@ public partial class SpeakerHeadphonePage : MeltazoPage
 
     bool HasSpeakerConfig(uint ASpkConfig, uint ASpk)
     {
-        return (((ASpkConfig) & ((uint)ASpk)) == ((uint)ASpk));
+        return ((ASpkConfig & ASpk) == ASpk);
     }
 
 /// <summary>
