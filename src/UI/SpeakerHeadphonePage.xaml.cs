@@ -865,7 +865,7 @@ public partial class SpeakerHeadphonePage : MeltazoPage
             if (MalCtrl.GetParamInt(MeltazoControlID.SpkHpLoadSettings, out iCurState))
             {
                 gridHpOutGain.IsEnabled = true;
-                if (iCurState == 1)
+                if (iCurState == (uint)etEnumHeadphoneLoadSelect.eEnumHeadphoneLoadSelect_600Ohms)
                     rbtnHpHighGain.IsChecked = true;
                 else
                     rbtnHpNormalGain.IsChecked = true;
@@ -1063,9 +1063,9 @@ public partial class SpeakerHeadphonePage : MeltazoPage
 
             for (int i = 0; i < MultiplexOutputsList.Count; i++)
             {
-                if (MultiplexOutputsList[i].dwItem == (uint)1)
+                if (MultiplexOutputsList[i].dwItem == (uint)etMultiplexOutputs.eMultiplexOutput_BackPanel_Speakers)
                     rbtnSpkHpSelectSpk.Visibility = System.Windows.Visibility.Visible;
-                if (MultiplexOutputsList[i].dwItem == (uint)0)
+                if (MultiplexOutputsList[i].dwItem == (uint)etMultiplexOutputs.eMultiplexOutput_FrontPanel_Headphone)
                     rbtnSpkHpSelectHp.Visibility = System.Windows.Visibility.Visible;
             }
         }
@@ -1086,9 +1086,9 @@ public partial class SpeakerHeadphonePage : MeltazoPage
         uint iCurState;
         if (MalCtrl.GetParamInt(MeltazoControlID.SpkMultiplexOutput, out iCurState))
         {
-            if (iCurState == 1)
+            if (iCurState == (uint)etMultiplexOutputs.eMultiplexOutput_BackPanel_Speakers)
                 rbtnSpkHpSelectSpk.IsChecked = true;
-            if (iCurState == 0)
+            if (iCurState == (uint)etMultiplexOutputs.eMultiplexOutput_FrontPanel_Headphone)
                 rbtnSpkHpSelectHp.IsChecked = true;
             
             tbtnSpkHpSwitch.IsChecked = rbtnSpkHpSelectHp.IsChecked;
@@ -1282,7 +1282,7 @@ public partial class SpeakerHeadphonePage : MeltazoPage
 
     void SelectSpeakersHeadphonesMux(bool ASelectSpeakers)
     {
-        etMultiplexOutputs eSelected = (etMultiplexOutputs)(ASelectSpeakers ? 1 : 0);
+        etMultiplexOutputs eSelected = ASelectSpeakers ? etMultiplexOutputs.eMultiplexOutput_BackPanel_Speakers : etMultiplexOutputs.eMultiplexOutput_FrontPanel_Headphone;
         MalCtrl.SetParamInt(MeltazoControlID.SpkMultiplexOutput, (uint)eSelected);
     }
 
